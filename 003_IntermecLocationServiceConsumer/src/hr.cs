@@ -98,5 +98,29 @@ namespace Intermec.LocationService.Consumer
                                     "Invalid polygon, less than 3 distinctive vertexes.",
                                     "No valid regions to export.",
                                     "Duplicate region ID." };
+
+        /// <summary>
+        /// Error codes used by the geofence classes. Codes set through
+        /// <b>hResult</b> index the messages above (501 and up index
+        /// ConsumerResponses); codes thrown with their own message are
+        /// <b>LocationServicesException</b> codes.
+        /// </summary>
+        internal class hResultTag
+        {
+            internal const int HRESULT_ERROR_INVALID_LATITUDE = LocationServicesException.RC_INVALID_LATITUDE;
+            internal const int HRESULT_ERROR_INVALID_LONGITUDE = LocationServicesException.RC_INVALID_LONGITUDE;
+            internal const int HRESULT_ERROR_REGION_DESC_TOO_LARGE = LocationServicesException.RC_REGION_DESC_TOO_BIG;
+            internal const int HRESULT_ERROR_IMPORT_FILE = LocationServicesException.RC_XML_ERROR;
+            internal const int HRESULT_ERROR_FILE_IO = 513;
+            internal const int HRESULT_ERROR_INVALID_FILE_PATH = 513;
+            internal const int HRESULT_ERROR_IMPORT_NOT_GEOFENCE_XML = 515;
+            internal const int HRESULT_ERROR_KML_COORDINATES_ERROR = 516;
+            internal const int HRESULT_ERROR_REGION_ID_TOO_LARGE = 517;
+            internal const int HRESULT_ERROR_INVALID_REGION_ID = 518;
+            internal const int HRESULT_ERROR_INVALID_REGION_DESCRIPTION = 519;
+            internal const int HRESULT_ERROR_INVALID_RADIUS = 521;
+            internal const int HRESULT_ERROR_INVALID_POLYGON = 522;
+            internal const int HRESULT_ERROR_NO_GEOFENCE_EXPORTED = 523;
+        }
     }
 }
