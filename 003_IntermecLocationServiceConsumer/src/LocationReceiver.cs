@@ -844,7 +844,7 @@ namespace Intermec.LocationService.Consumer {
             {
                 hr.hResult = 11;
             }
-            byte[] bXMLFences = System.Text.Encoding.ASCII.GetBytes(geoFences.ToString( GeoFences.XMLFileFormats.GeoRSS_Simple ));
+            byte[] bXMLFences = System.Text.Encoding.ASCII.GetBytes(geoFences.ToString( GeoFences.XMLFileFormats.GeoRSS_Simple ) ?? "");
             if (bXMLFences != null && bXMLFences.Length > 0)
             {
                 Int32 funcReturn = LocSrvStartGeoFencingForManaged(_pSessionHandle, bXMLFences, bXMLFences.Length, (uint)geoFences.Count, uiDelay);
