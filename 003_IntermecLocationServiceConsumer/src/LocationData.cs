@@ -87,15 +87,7 @@ namespace Intermec.LocationService.Consumer
                     }
                 }
             }
-            catch (XmlException)
-            {
-                wpt = null;
-            }
-            catch (FormatException)
-            {
-                wpt = null;
-            }
-            catch (OverflowException)
+            catch (Exception ex) when (ex is XmlException || ex is FormatException || ex is OverflowException)
             {
                 wpt = null;
             }
