@@ -69,8 +69,8 @@ namespace Intermec.LocationService.Consumer.Example
                     };
                     receiver.LocationServerShutdown += delegate(object aSender, EventArgs aEventArgs)
                     {
-                        Console.WriteLine("LocationServerShutdown");
                         m_Shutdown.Set();
+                        Console.WriteLine("LocationServerShutdown");
                     };
                     receiver.StartGeoFencing(fences, 0);
                     m_Shutdown.WaitOne();
