@@ -435,7 +435,7 @@ namespace Intermec.LocationService.Consumer {
         //! and fires the LocationNotify event when it does
         private void CheckForData()
         {
-            myLocationData = new LocationDataC();
+            LocationDataC myLocationData = new LocationDataC();
             Int64 funcReturn;
            bool fAbort = false;
            Int32 Timeout = 10000;

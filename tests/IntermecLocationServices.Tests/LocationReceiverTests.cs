@@ -192,9 +192,14 @@ namespace IntermecLocationServices.Tests
             Environment.SetEnvironmentVariable("ITCLS_FEATURE_VERSION", "1");
             Feed("1 2 3 A First", "ENTER X", "4 5 6 B", "SHUTDOWN");
             List<LocationData> fixes = new List<LocationData>();
+            ManualResetEvent first = new ManualResetEvent(false);
             using (LocationReceiver receiver = Open())
             {
-                receiver.LocationNotify += delegate(object sender, LocationData ld) { fixes.Add(ld); };
+                receiver.LocationNotify += delegate(object sender, LocationData ld) { fixes.Add(ld); first.Set(); };
+                Assert.True(first.WaitOne(10000), "no LocationNotify");
+                receiver.UpdateLocationData();
+                Assert.Equal(1, receiver.CurrentLocation.Latitude);
+                Assert.Equal(2, receiver.CurrentLocation.Longitude);
                 WaitForShutdown();
             }
             Assert.Equal(new[] { "A", "B" }, fixes.ConvertAll(ld => ld.LocationID));
