@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Intermec.LocationService.Consumer;
 
 namespace Intermec.LocationService.Consumer
@@ -256,11 +257,11 @@ namespace Intermec.LocationService.Consumer
                                     {
                                         case 0:
                                             //  First value is longitude
-                                            dLong = System.Convert.ToDouble(strPair[k]);
+                                            dLong = System.Convert.ToDouble(strPair[k], CultureInfo.InvariantCulture);
                                             break;
                                         case 1:
                                             // Second value is latitude 
-                                            dLat = System.Convert.ToDouble(strPair[k]);
+                                            dLat = System.Convert.ToDouble(strPair[k], CultureInfo.InvariantCulture);
                                             break;
                                         default:
                                             break;
@@ -370,13 +371,13 @@ namespace Intermec.LocationService.Consumer
                                             switch (polyPointNum)
                                             {
                                                 case 0:
-                                                    dCenterLat = System.Convert.ToDouble(strData[i]);
+                                                    dCenterLat = System.Convert.ToDouble(strData[i], CultureInfo.InvariantCulture);
                                                     break;
                                                 case 0x1:
-                                                    dCenterLong = System.Convert.ToDouble(strData[i]);
+                                                    dCenterLong = System.Convert.ToDouble(strData[i], CultureInfo.InvariantCulture);
                                                     break;
                                                 case 0x2:
-                                                    dRadiusInMeters = System.Convert.ToDouble(strData[i]);
+                                                    dRadiusInMeters = System.Convert.ToDouble(strData[i], CultureInfo.InvariantCulture);
                                                     break;
                                                 default:
                                                     break;
@@ -472,10 +473,10 @@ namespace Intermec.LocationService.Consumer
                         switch(vertexNum % 0x2)
                         {
                             case 0:
-                                dLat = System.Convert.ToDouble(strPolygonPoints[i]);
+                                dLat = System.Convert.ToDouble(strPolygonPoints[i], CultureInfo.InvariantCulture);
                                 break;
                             case 1:
-                                dLong = System.Convert.ToDouble(strPolygonPoints[i]);
+                                dLong = System.Convert.ToDouble(strPolygonPoints[i], CultureInfo.InvariantCulture);
                                 // ready to add an vertex in PointLatLong
                                 retList.Add(new PointLatLong(dLat, dLong));
                                 break;
@@ -610,7 +611,7 @@ namespace Intermec.LocationService.Consumer
                 aWriter.WriteStartElement(TAG_RSS_CHANNEL);
                 aWriter.WriteElementString(TAG_RSS_TITLE, aDocTitle);
                 aWriter.WriteElementString(TAG_RSS_DESC, TEXT_RSS_DESC);
-                aWriter.WriteElementString(TAG_RSS_PUBDATE, DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT));
+                aWriter.WriteElementString(TAG_RSS_PUBDATE, DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture));
 
                 // <item>
                 // item(3)
@@ -629,7 +630,7 @@ namespace Intermec.LocationService.Consumer
                         {
                             aWriter.WriteElementString(TAG_RSS_DESC, aPoly.Description);
                         }
-                        aWriter.WriteElementString(TAG_RSS_PUBDATE, DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT));
+                        aWriter.WriteElementString(TAG_RSS_PUBDATE, DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture));
                         
                         // Polygon vertex points
                         StringBuilder strbSB = new StringBuilder((aPoly.Vertexes.Count + 1) * 23 + 50);
@@ -668,8 +669,8 @@ namespace Intermec.LocationService.Consumer
                         {
                             aWriter.WriteElementString(TAG_RSS_DESC, aCircle.Description);
                         }
-                        aWriter.WriteElementString(TAG_RSS_PUBDATE, DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT));
-                        string strValue = String.Format("{0} {1} {2}", 
+                        aWriter.WriteElementString(TAG_RSS_PUBDATE, DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture));
+                        string strValue = String.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", 
                                                         aCircle.CenterPoint.Latitude, 
                                                         aCircle.CenterPoint.Longitude, 
                                                         aCircle.RadiusInMeters);
