@@ -508,6 +508,7 @@ namespace Intermec.LocationService.Consumer {
                                     else if (511 == funcReturn)
                                     {
                                         LocationServerStopped = true;
+                                        fAbort = true;
                                         EventArgs Dummy = new EventArgs();
                                         if (OwnerCtrl != null)
                                         {
@@ -768,10 +769,9 @@ namespace Intermec.LocationService.Consumer {
                         }
                         break;
                     case (int)EventMsgTypes.SHUTDOWN:
+                        LocationServerStopped = true;
                         if (LocationServerShutdown != null)
                         {
-                            LocationServerStopped = true;
-
                             EventArgs Dummy = new EventArgs();
 
                             try

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 
@@ -394,10 +395,10 @@ namespace Intermec.LocationService.Consumer
                                     switch (i)
                                     {
                                         case 0:
-                                            dLongitude = Convert.ToDouble(sXYs[k]);
+                                            dLongitude = Convert.ToDouble(sXYs[k], CultureInfo.InvariantCulture);
                                             break;
                                         case 1:
-                                            dLatitude = Convert.ToDouble(sXYs[k]);
+                                            dLatitude = Convert.ToDouble(sXYs[k], CultureInfo.InvariantCulture);
                                             break;
                                     }
                                     i++;
@@ -509,13 +510,13 @@ namespace Intermec.LocationService.Consumer
                                         switch (j)
                                         {
                                             case 0:
-                                                dLatitude = Convert.ToDouble(sSplits[k]);
+                                                dLatitude = Convert.ToDouble(sSplits[k], CultureInfo.InvariantCulture);
                                                 break;
                                             case 1:
-                                                dLongitude = Convert.ToDouble(sSplits[k]);
+                                                dLongitude = Convert.ToDouble(sSplits[k], CultureInfo.InvariantCulture);
                                                 break;
                                             case 2:
-                                                dRadius = Convert.ToDouble(sSplits[k]);
+                                                dRadius = Convert.ToDouble(sSplits[k], CultureInfo.InvariantCulture);
                                                 break;
                                         }
                                         j++;
@@ -609,10 +610,10 @@ namespace Intermec.LocationService.Consumer
                         switch (i % 2)
                         {
                             case 0:
-                                dLatitude = Convert.ToDouble(sSplits[j]);
+                                dLatitude = Convert.ToDouble(sSplits[j], CultureInfo.InvariantCulture);
                                 break;
                             case 1:
-                                dLongitude = Convert.ToDouble(sSplits[j]);
+                                dLongitude = Convert.ToDouble(sSplits[j], CultureInfo.InvariantCulture);
                                 pts.Add(new PointLatLong(dLatitude, dLongitude));
                                 break;
                         }
@@ -801,7 +802,7 @@ namespace Intermec.LocationService.Consumer
                 aWriter.WriteElementString(TAG_RSS_TITLE, aDocTitle);
                 aWriter.WriteElementString(TAG_RSS_DESC, TEXT_RSS_DESC);
                 aWriter.WriteElementString(TAG_RSS_PUBDATE,
-                    DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT));
+                    DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture));
 
                 foreach (GeoRegion gr in aRegionList)
                 {
@@ -818,7 +819,7 @@ namespace Intermec.LocationService.Consumer
                                 aWriter.WriteElementString(TAG_RSS_DESC, gp.Description);
                             // Item - part 1
                             aWriter.WriteElementString(TAG_RSS_PUBDATE,
-                                DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT));
+                                DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture));
                             StringBuilder sbCoordTmp = new StringBuilder(
                                 (gp.Vertexes.Count + 1) * 23 + 50);
                             int iCountTmp = 0;
@@ -857,8 +858,8 @@ namespace Intermec.LocationService.Consumer
                             aWriter.WriteElementString(TAG_RSS_DESC, gc.Description);
                         // Item - part 1
                         aWriter.WriteElementString(TAG_RSS_PUBDATE,
-                            DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT));
-                        String sCircle = String.Format("{0} {1} {2}", 
+                            DateTime.UtcNow.ToString(GEORSS_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture));
+                        String sCircle = String.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", 
                             gc.CenterPoint.Latitude,
                             gc.CenterPoint.Longitude,
                             gc.RadiusInMeters);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Intermec.LocationService.Consumer;
 using Xunit;
 
@@ -172,6 +174,32 @@ namespace IntermecLocationServices.Tests
             Assert.Equal("Hub area", hub.Description);
             Assert.Equal(new PointLatLong(47.5, -122.3), hub.CenterPoint);
             Assert.Equal(250, hub.RadiusInMeters);
+        }
+
+        [Fact]
+        public void ImportAndExportKeepDotDecimalsUnderACommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                GeoFences fences = new GeoFences();
+                fences.Import(Write("a.kml", Kml));
+                fences.Import(Write("a.xml", GeoRss), GeoFences.ImportOptions.Append);
+                Assert.Equal(new PointLatLong(47.1, -122.1), ((GeoPolygon)fences[0]).Vertexes[0]);
+                Assert.Equal(new PointLatLong(47.5, -122.3), ((GeoCircle)fences[3]).CenterPoint);
+                string path = Path.Combine(dir, "out.xml");
+                fences.Export(path, GeoFences.XMLFileFormats.GeoRSS_Simple);
+                Assert.Contains("<georss:circle>47.5 -122.3 250</georss:circle>", File.ReadAllText(path));
+
+                GeoFences back = new GeoFences();
+                back.Import(path);
+                Assert.Equal(((GeoPolygon)fences[0]).Vertexes, ((GeoPolygon)back[0]).Vertexes);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

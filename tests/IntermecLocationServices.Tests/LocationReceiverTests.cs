@@ -174,6 +174,20 @@ namespace IntermecLocationServices.Tests
                 AssertError(511, "Location Data Server has shutdown, no location data available",
                     () => receiver.UpdateLocationData());
             }
+
+            // The same with no LocationServerShutdown handler.
+            Feed("1 2 3", "SHUTDOWN");
+            using (LocationReceiver receiver = new LocationReceiver(null))
+            {
+                receiver.LocationNotifyEnabled = true;
+                Exception ex = null;
+                for (int i = 0; i < 100 && ex == null; i++)
+                {
+                    Thread.Sleep(100);
+                    ex = Record.Exception(() => receiver.UpdateLocationData());
+                }
+                Assert.Equal(511, Assert.IsType<LocationServicesException>(ex).hResult);
+            }
         }
 
         [Theory]
