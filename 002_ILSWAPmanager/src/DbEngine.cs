@@ -169,9 +169,8 @@ namespace ILSWAPmanager
         {
             if (IsDirty)
                 lock (RecordsList)
-                    try
+                    using (StreamWriter s = File.CreateText(fixfile))
                     {
-                        StreamWriter s = File.CreateText(fixfile);
                         foreach (Record rec in RecordsList)
                         {
                             string compl;
@@ -184,32 +183,31 @@ namespace ILSWAPmanager
                         }
                         s.Close();
                     }
-                    catch
-                    {
-                    }
         }
         public void Load()
         {
             lock (RecordsList)
                 try
                 {
-                    StreamReader s = new StreamReader(fixfile);
-                    RecordsList.Clear();
-                    while (s.Peek() >= 0)
+                    using (StreamReader s = new StreamReader(fixfile))
                     {
-                        string[] sfc = (s.ReadLine()).Split('\t');
-                        Boolean cpl;
-                        if (sfc[1] == "X")
-                            cpl = true;
-                        else
-                            cpl = false;
-                        Add(sfc[0], cpl, sfc[2], sfc[3], Convert.ToDouble(sfc[4]), Convert.ToDouble(sfc[5]), (Single)Convert.ToDouble(sfc[6]));
+                        RecordsList.Clear();
+                        while (s.Peek() >= 0)
+                        {
+                            string[] sfc = (s.ReadLine()).Split('\t');
+                            Boolean cpl;
+                            if (sfc[1] == "X")
+                                cpl = true;
+                            else
+                                cpl = false;
+                            Add(sfc[0], cpl, sfc[2], sfc[3], Convert.ToDouble(sfc[4]), Convert.ToDouble(sfc[5]), (Single)Convert.ToDouble(sfc[6]));
+                        }
+                        s.Close();
                     }
-                    s.Close();
                     IsDirty = false;
 
                 }
-                catch
+                catch (FileNotFoundException)
                 {
                 }
 

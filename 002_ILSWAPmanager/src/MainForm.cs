@@ -10,7 +10,14 @@ namespace ILSWAPmanager
         public MainForm()
         {
             InitializeComponent();
-            records.Load();
+            try
+            {
+                records.Load();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Could not read " + records.fixfile + ": " + ex.Message, "ILSWAPmanager");
+            }
             RefreshList();
         }
 
@@ -70,7 +77,14 @@ namespace ILSWAPmanager
         private void buttonSave_Click(object sender, EventArgs e)
         {
             records.Sort();
-            records.Save();
+            try
+            {
+                records.Save();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Could not save " + records.fixfile + ": " + ex.Message, "ILSWAPmanager");
+            }
             RefreshList();
         }
     }

@@ -107,5 +107,18 @@ namespace IntermecLocationServices.Tests
             records.Load();
             Assert.Equal(new[] { "A" }, Macs());
         }
+
+        [Fact]
+        public void FileErrorsReachTheCaller()
+        {
+            File.WriteAllText(records.fixfile, "A\tX\tDock\tDK01\t1\t2\t3\nB\t \tGate\tGT01\tnorth\t2\t3\n");
+            Assert.Throws<FormatException>(() => records.Load());
+            // The file is not left open: saving it again works.
+            records.Save();
+            Assert.Equal(new[] { "A\tX\tDock\tDK01\t1\t2\t3" }, File.ReadAllLines(records.fixfile));
+
+            records.fixfile = Path.Combine(dir, "missing", "ILSWAPdata.dat");
+            Assert.Throws<DirectoryNotFoundException>(() => records.Save());
+        }
     }
 }
