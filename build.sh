@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 dotnet build IntermecLocationServices.slnx
-for dir in tests/IntermecLocationServices.Tests 003_IntermecLocationServiceConsumer/Example; do
+for dir in tests/IntermecLocationServices.Tests Intermec.LocationService.Consumer/Example; do
     gcc -shared -fPIC -O2 -Wall -o $dir/bin/Debug/net48/ITCLSConsumer.DLL stubs/ITCLSConsumer/ITCLSConsumer.c -lpthread
 done
 if [ "$1" = test ]; then
