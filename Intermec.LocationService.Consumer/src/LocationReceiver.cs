@@ -830,7 +830,7 @@ namespace Intermec.LocationService.Consumer {
             if (MyLocationFeatureVersion < 2)
             {
                 throw new LocationServicesException(
-                    705, 
+                    LocationServicesException.RC_UNSUPPORTED_FEATURE,
                     "Geofencing is not supported by ITCLSConsumer.dll. Minimal version required is 1.20."
                     );
             }
@@ -839,8 +839,7 @@ namespace Intermec.LocationService.Consumer {
             {
                 hr.hResult = 11;
             }
-            // Int32.MaxValue = 2147483647
-            if (uiDelay > 2147483647)
+            if (uiDelay > Int32.MaxValue)
             {
                 hr.hResult = 11;
             }
@@ -869,7 +868,7 @@ namespace Intermec.LocationService.Consumer {
             if (MyLocationFeatureVersion < 2)
             {
                 throw new LocationServicesException(
-                    705, 
+                    LocationServicesException.RC_UNSUPPORTED_FEATURE,
                     "Geofencing is not supported by ITCLSConsumer.dll. Minimal version required is 1.20."
                     );
             }
