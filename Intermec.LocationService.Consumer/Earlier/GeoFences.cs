@@ -217,7 +217,7 @@ namespace Intermec.LocationService.Consumer
 
                 if (exportedCnt > 0)
                 {
-                    retVal = ((TextWriter)str).ToString();
+                    retVal = str.ToString();
                 }
             }
             catch (Exception)

@@ -271,7 +271,7 @@ namespace Intermec.LocationService.Consumer
                             }               
 
                             // add in or ignore
-                            if (j > 0x1)
+                            if (j > 1)
                             {
                                 // There's latitude(dLat) and longitude(dLong)
                                 retList.Add(new PointLatLong(dLat, dLong));
@@ -304,7 +304,7 @@ namespace Intermec.LocationService.Consumer
             double dCenterLat = 0.0; 
             double dCenterLong = 0.0;
             double dRadiusInMeters = 0.0;
-            int polyPointNum;
+            int circleValueNum;
 
             // to append GeoRegion
             List<GeoRegion> retVal = new List<GeoRegion>();
@@ -329,7 +329,7 @@ namespace Intermec.LocationService.Consumer
                                 iItemDepth = xtrReader.Depth;
                             }
                         }
-                        else if (bItemOpen && (xtrReader.Depth == (iItemDepth + 0x1)))
+                        else if (bItemOpen && (xtrReader.Depth == (iItemDepth + 1)))
                         {
                             // Value within item tag <item></item>
                             if (xtrReader.Name == TAG_RSS_GUID)
@@ -363,30 +363,30 @@ namespace Intermec.LocationService.Consumer
                                         hr.hResult = (int)HRESULTS.E_INVALIDXMLDOCUMENT;
                                     }
 
-                                    polyPointNum = 0;
+                                    circleValueNum = 0;
                                     for(int i=0; i<strData.Length; i++)
                                     {
                                         if (strData[i].Length > 0)
                                         {
-                                            switch (polyPointNum)
+                                            switch (circleValueNum)
                                             {
                                                 case 0:
                                                     dCenterLat = System.Convert.ToDouble(strData[i], CultureInfo.InvariantCulture);
                                                     break;
-                                                case 0x1:
+                                                case 1:
                                                     dCenterLong = System.Convert.ToDouble(strData[i], CultureInfo.InvariantCulture);
                                                     break;
-                                                case 0x2:
+                                                case 2:
                                                     dRadiusInMeters = System.Convert.ToDouble(strData[i], CultureInfo.InvariantCulture);
                                                     break;
                                                 default:
                                                     break;
                                             }
-                                            polyPointNum++;
+                                            circleValueNum++;
                                         } 
                                     }
                                     
-                                    if (polyPointNum < 0x3)
+                                    if (circleValueNum < 3)
                                     {
                                         hr.hResult = (int)HRESULTS.E_INVALIDXMLDOCUMENT;
                                     }
@@ -470,7 +470,7 @@ namespace Intermec.LocationService.Consumer
                 {
                     if (strPolygonPoints[i].Length > 0)
                     {
-                        switch(vertexNum % 0x2)
+                        switch(vertexNum % 2)
                         {
                             case 0:
                                 dLat = System.Convert.ToDouble(strPolygonPoints[i], CultureInfo.InvariantCulture);
@@ -485,7 +485,7 @@ namespace Intermec.LocationService.Consumer
                     }
                 }
 
-                if ((vertexNum % 0x2) != 0)
+                if ((vertexNum % 2) != 0)
                 {
                     hr.hResult = (int)HRESULTS.E_INVALIDXMLDOCUMENT;
                 }
